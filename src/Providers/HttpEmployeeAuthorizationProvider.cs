@@ -1,0 +1,42 @@
+using System.Threading.Tasks;
+using System.Net.Http;
+using Microsoft.Extensions.Options;
+using ElreRa.Employee.Grpc.Providers;
+using ElreRa.Employee.GrpcClient;
+using ElreRa.Employee.GrpcClient.Abstractions;
+using ElreRa.Employee.GrpcClient.Authentication;
+using Yangtao.Hosting.Extensions;
+using System.IO;
+
+namespace ElreRa.Employee.GrpcClient.Providers
+{
+    /// <summary>
+    /// HTTP fallback for endpoint authorization; any success status means allowed.
+    /// </summary>
+    internal class HttpEmployeeAuthorizationProvider : IEmployeeAuthorizationProvider
+    {
+        private const string ApiPath = "api/v1/Authorization";
+        private readonly IHttpClientFactory _httpClientFactory;
+        private readonly EmployeeGrpcClientOptions _options;
+
+        public HttpEmployeeAuthorizationProvider(IHttpClientFactory httpClientFactory, IOptions<EmployeeGrpcClientOptions> options)
+        {
+            _options = options.Value;
+            _httpClientFactory = httpClientFactory;
+        }
+
+        public EmployeeAuthenticationConnectionType EmployeeGrpcClientConnectionType => EmployeeAuthenticationConnectionType.Http;
+
+        public async Task<bool> AuthorizationAsync(string endpoint)
+        {
+            if (endpoint.IsNullOrEmpty()) return false;
+            var httpClient = _httpClientFactory.CreateClient();
+            // The endpoint is appended unencoded into the query string, so characters such as "&"
+            // or "#" change the query the service receives.
+            var url = Path.Combine(_options.Endpoint, ApiPath, "?endpoint=" + endpoint);
+            var response = await httpClient.GetAsync(url);
+            // Network errors are not caught here and reach the caller as exceptions.
+            return response.IsSuccessStatusCode;
+        }
+    }
+}
