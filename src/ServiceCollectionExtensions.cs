@@ -29,6 +29,13 @@ public static class ServiceCollectionExtensions
         if (clientOptions.Endpoint.IsNullOrEmpty())
             throw new ArgumentException("Endpoint can not be null or empty.");
 
+        services.Configure<EmployeeGrpcClientOptions>(options =>
+        {
+            options.Endpoint = clientOptions.Endpoint;
+            options.AesIv = clientOptions.AesIv;
+            options.AesSecurityKey = clientOptions.AesSecurityKey;
+        });
+
         // The employee and permission clients sign requests with AES; the system-log client below
         // does not.
         services.AddGrpcClientService<ElreRaEmployeeGrpcProvider.ElreRaEmployeeGrpcProviderClient>(options => SetClientOptions(options, clientOptions, clientOptions.Endpoint!, true));
@@ -37,6 +44,7 @@ public static class ServiceCollectionExtensions
         
         services.AddSingleton<IEmployeeProvider, EmployeeProvider>();
         services.AddSingleton<IPermissionProvider, PermissionProvider>();
+        services.AddSingleton<ISystemLogProvider, HttpSystemLogProvider>();
         services.AddSingleton<ISystemLogProvider,GrpcSystemLogProvider>();
 
         // Configures the default named HttpClient with revocation-list checking turned off, which
@@ -52,8 +60,8 @@ public static class ServiceCollectionExtensions
     }
     
     /// <summary>
-    /// Throws if AuthenticationUrl is empty; its value, with the AES IV and key, is copied into
-    /// options configuration for the handler and providers.
+    /// Throws if AuthenticationUrl is empty; its value, with the AES IV and key and the connection
+    /// type, is copied into options configuration for the handler and providers.
     /// </summary>
     public static IServiceCollection AddEmployeeAuthentication(this IServiceCollection services, Action<EmployeeAuthenticationOptions> action)
     {
@@ -68,6 +76,7 @@ public static class ServiceCollectionExtensions
             options.AuthenticationUrl = authenticationOptions.AuthenticationUrl;
             options.AesIv = authenticationOptions.AesIv;
             options.AesSecurityKey = authenticationOptions.AesSecurityKey;
+            options.EmployeeAuthenticationConnectionType = authenticationOptions.EmployeeAuthenticationConnectionType;
         });
 
         // Both HTTP and gRPC implementations are registered for each interface; resolving one

@@ -15,4 +15,9 @@ internal interface IAuthenticationConnectionFactory
     /// Selects by the same configured connection type as authentication.
     /// </summary>
     IEmployeeAuthorizationProvider CreateEmployeeAuthorizationProvider();
+
+    /// <summary>
+    /// Selects the system-log provider by the same configured connection type.
+    /// </summary>
+    ISystemLogProvider CreateSystemLogProvider();
 }

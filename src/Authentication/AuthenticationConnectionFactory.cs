@@ -49,4 +49,13 @@ internal class AuthenticationConnectionFactory : IAuthenticationConnectionFactor
                throw new Exception(
                    $"Not found {nameof(IEmployeeAuthorizationProvider)} for {_options.EmployeeAuthenticationConnectionType} the realize.");
     }
+
+    public ISystemLogProvider CreateSystemLogProvider()
+    {
+        var connection = _serviceProvider.GetServices<ISystemLogProvider>()
+            .FirstOrDefault(a => a.EmployeeGrpcClientConnectionType == _options.EmployeeAuthenticationConnectionType);
+        return connection ??
+               throw new Exception(
+                   $"Not found {nameof(ISystemLogProvider)} for {_options.EmployeeAuthenticationConnectionType} the realize.");
+    }
 }

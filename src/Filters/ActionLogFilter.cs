@@ -32,13 +32,13 @@ internal class ActionLogFilter : IAsyncActionFilter, IAsyncAlwaysRunResultFilter
     /// <summary>
     /// 构造函数
     /// </summary>
-    /// <param name="systemLogProvider"></param>
+    /// <param name="authenticationConnectionFactory"></param>
     /// <param name="employeeProvider"></param>
     /// <param name="applicationDocumentProvider"></param>
-    public ActionLogFilter(ISystemLogProvider systemLogProvider, IEmployeeProvider employeeProvider,
+    public ActionLogFilter(IAuthenticationConnectionFactory authenticationConnectionFactory, IEmployeeProvider employeeProvider,
         IApplicationDocumentProvider applicationDocumentProvider)
     {
-        _systemLogProvider = systemLogProvider;
+        _systemLogProvider = authenticationConnectionFactory.CreateSystemLogProvider();
         _employeeProvider = employeeProvider;
         _applicationDocumentProvider = applicationDocumentProvider;
     }
@@ -57,18 +57,18 @@ internal class ActionLogFilter : IAsyncActionFilter, IAsyncAlwaysRunResultFilter
 
     /// <summary>
     /// Always runs, even when an earlier filter has set the result, so a log entry is written for
-    /// short-circuited requests as well.
+    /// short-circuited requests as well. The log is written after the result has run, when the
+    /// status code is final.
     /// </summary>
     public async Task OnResultExecutionAsync(ResultExecutingContext context, ResultExecutionDelegate next)
     {
+        await next.Invoke();
         await ActionLogAsync(context);
 
         // The header is dropped once the log is written, so anything later in the pipeline never
         // sees the internal timing value.
         bool existExecuteTimeKey = context.HttpContext.Request.Headers.ContainsKey(ExecuteTimeKey);
         if (existExecuteTimeKey) context.HttpContext.Request.Headers.Remove(ExecuteTimeKey);
-
-        await next.Invoke();
     }
 
     /// <summary>
@@ -118,8 +118,8 @@ internal class ActionLogFilter : IAsyncActionFilter, IAsyncAlwaysRunResultFilter
         string actionDescription = _applicationDocumentProvider.GetActionDescription(controllerActionDescriptor.MethodInfo);
 
         string statusCode = context.HttpContext.Response.StatusCode.ToString();
-        // Any 2xx counts as success; redirects and all error codes count as failure. The status is
-        // read before the result runs, so it may not be the final code sent.
+        // Any 2xx counts as success; redirects and all error codes count as failure. The result has
+        // run, so this is the code sent.
         bool isSuccessful = context.HttpContext.Response.StatusCode is >= 200 and <= 299;
 
         int? elapsedTime = GetElapsedTime(context.HttpContext.Request.Headers);

@@ -26,11 +26,11 @@ internal class PermissionFilter : IAsyncAuthorizationFilter
     /// 构造函数
     /// </summary>
     /// <param name="employeeProvider"></param>
-    /// <param name="authorizationProvider"></param>
-    public PermissionFilter(IEmployeeProvider employeeProvider, IEmployeeAuthorizationProvider authorizationProvider)
+    /// <param name="authenticationConnectionFactory"></param>
+    public PermissionFilter(IEmployeeProvider employeeProvider, IAuthenticationConnectionFactory authenticationConnectionFactory)
     {
         _employeeProvider = employeeProvider;
-        _authorizationProvider = authorizationProvider;
+        _authorizationProvider = authenticationConnectionFactory.CreateEmployeeAuthorizationProvider();
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using System.Net.Http;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Options;
 using ElreRa.Employee.Grpc.Providers;
 using ElreRa.Employee.GrpcClient;
@@ -18,11 +19,14 @@ namespace ElreRa.Employee.GrpcClient.Providers
         private const string ApiPath = "api/v1/Authorization";
         private readonly IHttpClientFactory _httpClientFactory;
         private readonly EmployeeGrpcClientOptions _options;
+        private readonly IHttpContextAccessor _httpContextAccessor;
 
-        public HttpEmployeeAuthorizationProvider(IHttpClientFactory httpClientFactory, IOptions<EmployeeGrpcClientOptions> options)
+        public HttpEmployeeAuthorizationProvider(IHttpClientFactory httpClientFactory, IOptions<EmployeeGrpcClientOptions> options,
+            IHttpContextAccessor httpContextAccessor)
         {
             _options = options.Value;
             _httpClientFactory = httpClientFactory;
+            _httpContextAccessor = httpContextAccessor;
         }
 
         public EmployeeAuthenticationConnectionType EmployeeGrpcClientConnectionType => EmployeeAuthenticationConnectionType.Http;
@@ -31,6 +35,9 @@ namespace ElreRa.Employee.GrpcClient.Providers
         {
             if (endpoint.IsNullOrEmpty()) return false;
             var httpClient = _httpClientFactory.CreateClient();
+            // The current request's token tells the service whom to answer for.
+            string? authorization = _httpContextAccessor.HttpContext?.Request.Headers.Authorization.ToString();
+            if (authorization.NotNullAndEmpty()) httpClient.DefaultRequestHeaders.Add("Authorization", authorization);
             // The endpoint is appended unencoded into the query string, so characters such as "&"
             // or "#" change the query the service receives.
             var url = Path.Combine(_options.Endpoint, ApiPath, "?endpoint=" + endpoint);
