@@ -88,7 +88,7 @@ internal class ActionLogFilter : IAsyncActionFilter, IAsyncAlwaysRunResultFilter
         if (_employeeProvider.Employee.EmployeeId.IsNullOrEmpty()) return;
 
         long now = DateTime.Now.ToUnixTimeMilliseconds();
-        context.HttpContext.Request.Headers.TryAdd(ExecuteTimeKey, now.ToString());
+        context.HttpContext.Request.Headers[ExecuteTimeKey] = now.ToString();
     }
 
     /// <summary>

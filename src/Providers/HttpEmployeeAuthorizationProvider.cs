@@ -38,9 +38,8 @@ namespace ElreRa.Employee.GrpcClient.Providers
             // The current request's token tells the service whom to answer for.
             string? authorization = _httpContextAccessor.HttpContext?.Request.Headers.Authorization.ToString();
             if (authorization.NotNullAndEmpty()) httpClient.DefaultRequestHeaders.Add("Authorization", authorization);
-            // The endpoint is appended unencoded into the query string, so characters such as "&"
-            // or "#" change the query the service receives.
-            var url = Path.Combine(_options.Endpoint, ApiPath, "?endpoint=" + endpoint);
+            // The endpoint is escaped, so characters such as "&" or "#" stay part of its value.
+            var url = Path.Combine(_options.Endpoint, ApiPath, "?endpoint=" + Uri.EscapeDataString(endpoint));
             var response = await httpClient.GetAsync(url);
             // Network errors are not caught here and reach the caller as exceptions.
             return response.IsSuccessStatusCode;
