@@ -94,14 +94,14 @@ public static class ServiceCollectionExtensions
         services
             .AddAuthentication(options =>
             {
-                options.DefaultScheme = "AdminEmployee";
-                options.DefaultAuthenticateScheme = "AdminEmployee";
-                options.DefaultChallengeScheme = "AdminEmployee";
-                options.DefaultForbidScheme = "AdminEmployee";
-                options.DefaultSignInScheme = "AdminEmployee";
-                options.DefaultSignOutScheme = "AdminEmployee";
+                options.DefaultScheme = AuthenticationDefaultKeys.AuthenticationScheme;
+                options.DefaultAuthenticateScheme = AuthenticationDefaultKeys.AuthenticationScheme;
+                options.DefaultChallengeScheme = AuthenticationDefaultKeys.AuthenticationScheme;
+                options.DefaultForbidScheme = AuthenticationDefaultKeys.AuthenticationScheme;
+                options.DefaultSignInScheme = AuthenticationDefaultKeys.AuthenticationScheme;
+                options.DefaultSignOutScheme = AuthenticationDefaultKeys.AuthenticationScheme;
             })
-            .AddScheme<EmployeeAuthenticationSchemeOptions, EmployeeAuthenticationHandler>("AdminEmployee", o => { });
+            .AddScheme<EmployeeAuthenticationSchemeOptions, EmployeeAuthenticationHandler>(AuthenticationDefaultKeys.AuthenticationScheme, o => { });
         
         // Only the authentication client signs requests; the authorization client uses the same
         // URL without AES signing.

@@ -36,7 +36,7 @@ namespace ElreRa.Employee.GrpcClient.Providers
             {
                 var httpClient = _httpClientFactory.CreateClient();
                 // The token is sent as-is, so callers must pass any scheme prefix themselves.
-                httpClient.DefaultRequestHeaders.Add("Authorization", token);
+                httpClient.DefaultRequestHeaders.Add(AuthenticationDefaultKeys.Authorization, token);
                 // Path.Combine inserts a separator between base and path when Endpoint lacks a
                 // trailing one.
                 var url = Path.Combine(_options.Endpoint, ApiPath);

@@ -37,7 +37,7 @@ namespace ElreRa.Employee.GrpcClient.Providers
             var httpClient = _httpClientFactory.CreateClient();
             // The current request's token tells the service whom to answer for.
             string? authorization = _httpContextAccessor.HttpContext?.Request.Headers.Authorization.ToString();
-            if (authorization.NotNullAndEmpty()) httpClient.DefaultRequestHeaders.Add("Authorization", authorization);
+            if (authorization.NotNullAndEmpty()) httpClient.DefaultRequestHeaders.Add(AuthenticationDefaultKeys.Authorization, authorization);
             // The endpoint is escaped, so characters such as "&" or "#" stay part of its value.
             var url = Path.Combine(_options.Endpoint, ApiPath, "?endpoint=" + Uri.EscapeDataString(endpoint));
             var response = await httpClient.GetAsync(url);
