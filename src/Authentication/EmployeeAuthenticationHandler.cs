@@ -111,11 +111,10 @@ internal class EmployeeAuthenticationHandler : AuthenticationHandler<EmployeeAut
         };
 
         ClaimsIdentity claimsIdentity = new(claims, AuthenticationDefaultKeys.AuthenticationType);
-        var result = new TokenValidationResult
+        return new TokenValidationResult
         {
             IsValid = true,
             ClaimsIdentity = claimsIdentity
         };
-        return result;
     }
 }

@@ -91,9 +91,8 @@ namespace ElreRa.Employee.GrpcClient.Providers
 
             // Entries with an empty EmployeeId are dropped, so the result can be shorter than the
             // id list. The query is lazy and is rebuilt on each enumeration.
-            IEnumerable<IEmployeeIdentity> employees = employeesResponse.Employees
+            return employeesResponse.Employees
             .Where(a => a.EmployeeId.NotNullAndEmpty()).Select(a => new EmployeeIdentity(a));
-            return employees;
         }
 
         public async Task<Models.Employee> GetEmployeeAsync(string employeeId)
@@ -120,8 +119,7 @@ namespace ElreRa.Employee.GrpcClient.Providers
 
             // Both a missing Employee and an empty id are filtered out, since a record without
             // either cannot be mapped.
-            IEnumerable<Models.Employee> employees = employeesResponse.Employees.Where(a => a.Employee != null && a.Employee.EmployeeId.NotNullAndEmpty()).Select(a => new Models.Employee(a));
-            return employees;
+            return employeesResponse.Employees.Where(a => a.Employee != null && a.Employee.EmployeeId.NotNullAndEmpty()).Select(a => new Models.Employee(a));
         }
 
         /// <summary>

@@ -27,9 +27,9 @@ namespace ElreRa.Employee.GrpcClient.Providers
             // An empty endpoint is refused locally without asking the service.
             if (endpoint.IsNullOrEmpty()) return false;
             var request = new AuthorizationRequest { Endpoint = endpoint };
-            var r = await _authorizationGrpcProvider.AuthorizationAsync(request);
+            var authorizationResponse = await _authorizationGrpcProvider.AuthorizationAsync(request);
             // Any gRPC failure surfaces as an exception to the caller rather than as false.
-            return r.AuthorizationResult;
+            return authorizationResponse.AuthorizationResult;
         }
     }
 }
