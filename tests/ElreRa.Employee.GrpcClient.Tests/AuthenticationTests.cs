@@ -4,7 +4,7 @@ using ElreRa.Employee.GrpcClient.Authentication;
 namespace ElreRa.Employee.GrpcClient.Tests;
 
 /// <summary>
-/// Jobs 2, 3 and 6: the token of a request is checked over the configured transport, and the
+/// The token of a request is checked over the configured transport, and the
 /// principal tells who is signed in.
 /// </summary>
 [Collection("Service")]

@@ -9,7 +9,7 @@ using Yangtao.Hosting.GrpcCore.Options;
 namespace ElreRa.Employee.GrpcClient.Tests;
 
 /// <summary>
-/// Jobs 1, 7 and 8: the signed employee and permission clients.
+/// The signed employee and permission clients.
 /// </summary>
 [Collection("Service")]
 public class EmployeeLookupTests

@@ -4,7 +4,7 @@ using ElreRa.Employee.GrpcClient.Authentication;
 namespace ElreRa.Employee.GrpcClient.Tests;
 
 /// <summary>
-/// Jobs 4 and 5: endpoint permissions are asked, and action logs sent, over the configured
+/// Endpoint permissions are asked, and action logs sent, over the configured
 /// transport.
 /// </summary>
 [Collection("Service")]

@@ -4,7 +4,7 @@ using Microsoft.Extensions.DependencyInjection;
 namespace ElreRa.Employee.GrpcClient.Tests;
 
 /// <summary>
-/// Job 1 and 2 at startup: an empty service address is refused before anything is registered.
+/// At startup, an empty service address is refused before anything is registered.
 /// </summary>
 public class RegistrationTests
 {
